@@ -1,0 +1,97 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+public class LaunchGiftTemplate
+{
+    protected static Dictionary<string, LaunchGiftTemplate> msData = new Dictionary<string, LaunchGiftTemplate>();
+    protected static string sCSV = "";
+    protected static bool sInitialized = false;
+    public string key;
+    public string type;
+    public string itemKey;
+    public int hintNum;
+    public int coinNum;
+
+
+    public static void SetSerializeCsv(string csv)
+    {
+        sCSV = csv;
+        sInitialized = false;
+    }
+
+    protected static void Serialize()
+    {
+	    if(sInitialized)
+		    return;
+	    sInitialized = true;
+
+		ConfigManager.Initialize();
+		
+		msData.Clear();
+
+	    string[] items = sCSV.Split(new string[]{"%-%"}, System.StringSplitOptions.None);
+	    foreach (var item in items)
+	    {
+		    string[] sl = item.Split(new string[]{"%^%"}, System.StringSplitOptions.None);
+
+		    var t = new LaunchGiftTemplate();
+
+		    t.key = sl[0];
+            t.type = sl[1];
+            t.itemKey = sl[2];
+            int.TryParse(sl[3], out t.hintNum);
+            int.TryParse(sl[4], out t.coinNum);
+
+		    msData.Add(t.key, t);
+	    }
+	    
+    }
+
+	public static List<LaunchGiftTemplate> Lis(params object[] keys)
+	{
+		Serialize();
+
+		string p = "";
+		foreach (var k in keys)
+		{
+			p = p + k + ":";
+		}
+
+		List<LaunchGiftTemplate> ret = new List<LaunchGiftTemplate>();
+		foreach (var item in msData)
+		{
+			if((item.Key + ":").StartsWith(p)){
+				ret.Add(item.Value);
+			}
+		}
+		
+		return ret;
+	}
+	public static Dictionary<string, LaunchGiftTemplate> Dic()
+	{
+		Serialize();
+
+		return msData;
+	}
+	public static LaunchGiftTemplate Tem(params object[] keys)
+	{
+		Serialize();
+
+		string key = keys[0].ToString();
+		if (keys.Length > 1)
+		{
+			for(int i = 1; i < keys.Length; ++ i)
+			{
+				key = key + ":" + keys[i];
+			}
+		}
+
+		LaunchGiftTemplate ret;
+		if(msData.TryGetValue(key, out ret) == false)
+		{
+			return null;
+		}
+		return ret;
+	}
+}
