@@ -266,6 +266,14 @@ namespace UnityEngine
 
         public Component AddComponent(Type type)
         {
+            if (type == typeof(RectTransform))
+            {
+                if (!(mTransform is RectTransform))
+                {
+                    SwapToRectTransform();
+                }
+                return mTransform;
+            }
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
             {
                 foreach (var need in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
