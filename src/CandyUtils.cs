@@ -1,25 +1,65 @@
 using System.IO;
 using UnityEngine;
 using System;
+using System.Collections.Generic;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
-public sealed class MTUtils 
+public static class CandyUtils 
 {	
-    public static GameObject InstantiateDump(string prefabFullpath, GameObject parent = null)
-    {
-         var obj = Instantiate(prefabFullpath, parent != null ? parent.transform : null);
+    // 最近一次截屏，分享时使用
+    public static Texture2D s_lastCSTexture;
+    // 最近一次拍照，成功界面显示
+    public static Texture2D lastTakePhotoTexture;
 
-         foreach (var t in obj.GetComponentsInChildren<Text>())
+    private static Dictionary<string, float> s_lastClickTimes = new Dictionary<string, float>();
+
+    public static GameObject InstantiatePrefab(string path, GameObject parent = null)
+    {
+         var obj = Instantiate(path, parent != null ? parent.transform : null);
+
+         AutoSetLabel(obj);
+
+         return obj;
+
+    }
+
+    /// <summary>
+    /// 以@开头的Text按名字填入多语言文本
+    /// </summary>
+    public static void AutoSetLabel(GameObject go)
+    {
+         foreach (var t in go.GetComponentsInChildren<Text>())
          {
              if (t.name.StartsWith("@"))
              {
                  t.text = StringTemplate.Tem(t.name).text;
              }
          }
+    }
 
-         return obj;
+    /// <summary>
+    /// 同一个key在interval秒内只能点击一次（不受timeScale影响）
+    /// </summary>
+    public static bool CanClick(string key, float interval = 0.5f)
+    {
+        float now = Time.realtimeSinceStartup;
+        float last;
+        if (s_lastClickTimes.TryGetValue(key, out last) && now - last < interval)
+        {
+            return false;
+        }
 
+        s_lastClickTimes[key] = now;
+        return true;
+    }
+
+    /// <summary>
+    /// 截屏到s_lastCSTexture
+    /// </summary>
+    public static void DoSnapshot()
+    {
+        s_lastCSTexture = new Texture2D(Screen.width, Screen.height, TextureFormat.RGB24, false);
     }
 
     public static GameObject Instantiate(string path)
@@ -59,13 +99,13 @@ public sealed class MTUtils
     public static GameObject CreateGameObject(string name , Transform parent)
     {
     	var go = new GameObject(name);
-    	return MTUtils.AddChild(go , parent);
+    	return CandyUtils.AddChild(go , parent);
     }
 
     public static GameObject CreateGameObject(string name , Transform parent , Vector3 localPos ,Quaternion localRotation ,Vector3 localScale)
     {
     	var go = new GameObject(name);
-    	return MTUtils.AddChild(go , parent ,localPos ,localRotation ,localScale);
+    	return CandyUtils.AddChild(go , parent ,localPos ,localRotation ,localScale);
     }
 
     /// <summary>
@@ -73,7 +113,7 @@ public sealed class MTUtils
     /// </summary>
     public static T FindComponent<T>(GameObject go , string name) where T : Component
     {	
-    	go = MTUtils.FindGameObjectByNameInAllChildren(go , name);
+    	go = CandyUtils.FindGameObjectByNameInAllChildren(go , name);
     	if(go == null) return default(T);
     	return go.GetComponent<T>();
     }
@@ -83,11 +123,11 @@ public sealed class MTUtils
         return FindGameObject(GameObject.Find(parent), go);
     }
 
-    public static GameObject FindGameObject(GameObject parentGo , string go)
+    public static GameObject FindGameObject(this GameObject parentGo , string go)
     {
         if (parentGo)
         {
-            return MTUtils.FindGameObjectByNameInAllChildren(parentGo, go);
+            return CandyUtils.FindGameObjectByNameInAllChildren(parentGo, go);
         }
 
         return null;

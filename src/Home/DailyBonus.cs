@@ -74,7 +74,7 @@ public class DailyBonus : MonoBehaviour
 
             textLabel.text = string.Format(str, i);
 
-            if (t.type == "item" && GameManager.Instance.GetItemLockState(t.itemKey) != GameManager.LockState.UnLocked)
+            if (t.type == "item" && GameManager.Instance.GetItemLockState(t.itemKey) != GameManager.LockType.Unlock)
             {
                 string[] keys = t.itemKey.Split(':');
                 var itemName = keys[0];
@@ -139,7 +139,7 @@ public class DailyBonus : MonoBehaviour
 
         this.gameObject.GetComponent<Animator>().Play("Daily@Out");
         dayNowGo.GetComponent<Animator>().Play("Day_now@Out");
-        if (todayLaunchTem.type == "item" && GameManager.Instance.GetItemLockState(todayLaunchTem.itemKey) != GameManager.LockState.UnLocked)
+        if (todayLaunchTem.type == "item" && GameManager.Instance.GetItemLockState(todayLaunchTem.itemKey) != GameManager.LockType.Unlock)
         {
             GameManager.Instance.UnlockItem(todayLaunchTem.itemKey, true);
             coinUI.GetComponent<Animator>().Play("CoinUI@Out");

@@ -32,7 +32,7 @@ public class CollisonDetect : MonoBehaviour {
             int instanceId = collision.gameObject.GetHashCode();
             if (CandyUtils.CanClick(instanceId.ToString(), 3f))
             {
-                GameApplication.Instance.TapticImpact (QuariRa.TapticImpactType.Light);
+                GameApplication.Instance.TapticImpact (MTApplication.TapticImpactType.Light);
             }
         }
     }

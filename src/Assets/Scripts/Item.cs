@@ -67,7 +67,7 @@ public class Item : MonoBehaviour
                 particle.transform.rotation = Quaternion.Euler (-90, 0f, 0f);
                 particle.GetComponent<ParticleSystem> ().Play ();
                 SampleSound2D.PlayEffect ("target_water");                       
-                GameApplication.Instance.TapticImpact (QuariRa.TapticImpactType.Heavy);
+                GameApplication.Instance.TapticImpact (MTApplication.TapticImpactType.Heavy);
               
 
                 clawControl.GetItem();

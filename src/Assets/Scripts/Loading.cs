@@ -24,7 +24,7 @@ public class Loading : MonoBehaviour {
 
     private Transform loadingLayer;
 
-    public void LoadScene(Scene scene, int type) {//type:1白色loading,2黑色loading
+    public void LoadScene(Scene scene, int type = 1) {//type:1白色loading,2黑色loading
 
         ReleaseUnuseResource();
         if (scene == Scene.ChooseLevel) {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Candy;
 
 public class NewMapScene : MonoBehaviour {
 

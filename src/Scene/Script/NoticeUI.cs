@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Candy;
 
 public class NoticeUI : MonoBehaviour {
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using UnityEngine.Scripting.APIUpdating;
 
 using System.Collections.Generic;
 using System.Linq;
@@ -9,7 +8,6 @@ using System.Xml.Serialization;
 using System;
 
 using DG.Tweening;
-using Candy;
 
 public class SpinUI : MonoBehaviour
 {
@@ -128,7 +126,7 @@ public class SpinUI : MonoBehaviour
 
             string type = st.type;
 
-            if (type == "item" && GameManager.Instance.GetItemLockState(st.itemKey) == ItemLockState.UNLOCKED)
+            if (type == "item" && GameManager.Instance.GetItemLockState(st.itemKey) == GameManager.LockType.Unlock)
             {
                 //已购买则获得金币
                 type = "coin";
@@ -434,7 +432,7 @@ public class SpinUI : MonoBehaviour
 
         string type = st.type;
 
-        if (type == "item" && GameManager.Instance.GetItemLockState(st.itemKey) == ItemLockState.UNLOCKED)
+        if (type == "item" && GameManager.Instance.GetItemLockState(st.itemKey) == GameManager.LockType.Unlock)
         {
             //已购买则获得金币
             type = "coin";

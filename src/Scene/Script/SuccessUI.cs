@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Candy;
 
 /// <summary>
 /// 完成展示类

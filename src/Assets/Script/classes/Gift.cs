@@ -1,6 +1,4 @@
 using UnityEngine;
-using Framework.UI;
-using CandyLib.SimpleJSON;
 public class Gift{
     enum GiftType{
         LaunchDay,

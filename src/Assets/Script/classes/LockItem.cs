@@ -1,8 +1,6 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using CandyLib.SimpleJSON;
-using Framework.UI;
 using DG.Tweening;
 
 public class LockItem : MonoBehaviour {

@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Object = System.Object;
 using Random = UnityEngine.Random;
-using UnityEngine.Analytics;
 using System;
 
 public class GameManager : Singleton<GameManager>

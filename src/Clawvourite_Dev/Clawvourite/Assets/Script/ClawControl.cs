@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using UnityEngine.Playables;
 using UnityEngine.UI;
 using Cinemachine;
 using System.Collections.Generic;
@@ -125,7 +124,7 @@ public class ClawControl : MonoBehaviour
             {
                 int dayBonusIdx = (PlayerPrefs.GetInt("TotalPlayDay", 1) - 1) % 7 + 1;
                 LaunchGiftTemplate launchGiftTem = LaunchGiftTemplate.Tem(dayBonusIdx.ToString());
-                if (launchGiftTem.type == "item" && Singleton<GameManager>.Instance.GetItemLockState(launchGiftTem.itemKey) != GameManager.LockState.unlocked)
+                if (launchGiftTem.type == "item" && Singleton<GameManager>.Instance.GetItemLockState(launchGiftTem.itemKey) != GameManager.LockType.Unlock)
                 {
                     Singleton<GameManager>.Instance.UnlockItem(launchGiftTem.itemKey, true);
                     PlayerPrefs.SetInt("dayBouns" + DateUtils.GetDateToday(), 1);
