@@ -111,7 +111,8 @@ namespace UnityEngine
             for (var t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
             {
                 found = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic |
-                                     BindingFlags.DeclaredOnly).FirstOrDefault(m => m.Name == name);
+                                     BindingFlags.DeclaredOnly).Where(m => m.Name == name)
+                    .OrderBy(m => m.GetParameters().Length).FirstOrDefault();
                 if (found != null)
                 {
                     break;

@@ -796,6 +796,12 @@ public class ClawControl : MonoBehaviour
     }
 
     #region 教学
+    // Invoke("ShowTutorial") 只能调用无参方法: 失败后再次显示教学
+    public void ShowTutorial()
+    {
+        ShowTutorial(false);
+    }
+
     public void ShowTutorial(bool isfirst)
     {
         if (isTutorial)
