@@ -59,7 +59,7 @@ public static class CandyUtils
     /// </summary>
     public static void DoSnapshot()
     {
-        s_lastCSTexture = new Texture2D(Screen.width, Screen.height, TextureFormat.RGB24, false);
+        s_lastCSTexture = Snapshoot(Camera.main, Screen.width, Screen.height);
     }
 
     public static GameObject Instantiate(string path)

@@ -425,23 +425,25 @@ namespace UnityEngine
 
     public static class Time
     {
-        public static float time { get; private set; }
+        public static float time => (float)sTime;
         public static float deltaTime => inFixedTimeStep ? fixedDeltaTime : sUnscaledDelta * timeScale;
         public static float unscaledDeltaTime => sUnscaledDelta;
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float timeScale { get; set; } = 1;
-        public static float realtimeSinceStartup { get; private set; }
+        public static float realtimeSinceStartup => (float)sRealtime;
         public static int frameCount { get; private set; }
 
         internal static bool inFixedTimeStep;
         static float sUnscaledDelta;
+        static double sTime;
+        static double sRealtime;
 
         internal static void Advance(float unscaled)
         {
             sUnscaledDelta = unscaled;
             frameCount++;
-            time += unscaled * timeScale;
-            realtimeSinceStartup += unscaled;
+            sTime += unscaled * timeScale;
+            sRealtime += unscaled;
         }
     }
 
