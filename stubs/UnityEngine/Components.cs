@@ -6,22 +6,12 @@ using System.Collections.Generic;
 namespace UnityEngine
 {
     // ---- 2D 物理: 只有数据 ----
-    public enum RigidbodyType2D
-    {
-        Dynamic,
-        Kinematic,
-        Static
-    }
-
     public class Rigidbody2D : Component
     {
         public Vector2 velocity { get; set; }
-        public float angularVelocity { get; set; }
         public float gravityScale { get; set; } = 1;
         public float mass { get; set; } = 1;
-        public bool isKinematic { get; set; }
         public bool simulated { get; set; } = true;
-        public RigidbodyType2D bodyType { get; set; }
         public Vector2 position
         {
             get => transform.position;
@@ -65,8 +55,6 @@ namespace UnityEngine
     public class SpringJoint2D : AnchoredJoint2D
     {
         public float distance { get; set; } = 1;
-        public float frequency { get; set; } = 1;
-        public float dampingRatio { get; set; }
         public bool autoConfigureDistance { get; set; } = true;
     }
 
@@ -85,7 +73,6 @@ namespace UnityEngine
 
     public class HingeJoint2D : AnchoredJoint2D
     {
-        public bool useLimits { get; set; }
         public JointAngleLimits2D limits { get; set; }
     }
 
@@ -155,15 +142,17 @@ namespace UnityEngine
     {
         public bool enabled { get; set; } = true;
         public Material material { get; set; } = new Material();
-        public Material sharedMaterial { get; set; }
-        public int sortingOrder { get; set; }
+        public Material sharedMaterial
+        {
+            get => material;
+            set => material = value;
+        }
     }
 
     public class SpriteRenderer : Renderer
     {
         public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;
-        public bool flipX { get; set; }
     }
 
     public class LineRenderer : Renderer
@@ -186,12 +175,7 @@ namespace UnityEngine
             }
         }
 
-        public Color startColor { get; set; } = Color.white;
-        public Color endColor { get; set; } = Color.white;
-        public float startWidth { get; set; } = 1;
-        public float endWidth { get; set; } = 1;
         public void SetPosition(int index, Vector3 position) => mPositions[index] = position;
-        public Vector3 GetPosition(int index) => mPositions[index];
     }
 
     public class MeshRenderer : Renderer
@@ -201,8 +185,6 @@ namespace UnityEngine
 
     public class MaterialPropertyBlock
     {
-        readonly Dictionary<string, Color> mColors = new Dictionary<string, Color>();
-        public void SetColor(string name, Color value) => mColors[name] = value;
     }
 
     public class Mesh : Object
@@ -211,20 +193,11 @@ namespace UnityEngine
         public int[] triangles { get; set; } = new int[0];
         public Vector2[] uv { get; set; } = new Vector2[0];
         public Vector3[] normals { get; set; } = new Vector3[0];
-        public Color[] colors { get; set; } = new Color[0];
-        public void RecalculateNormals()
-        {
-        }
-
-        public void RecalculateBounds()
-        {
-        }
     }
 
     public class MeshFilter : Component
     {
         public Mesh mesh { get; set; }
-        public Mesh sharedMesh { get; set; }
     }
 
     public class ParticleSystem : Component
@@ -233,7 +206,6 @@ namespace UnityEngine
         public bool isPlaying => mPlaying;
         public void Play() => mPlaying = true;
         public void Stop() => mPlaying = false;
-        public bool IsAlive() => mPlaying;
     }
 
     public enum TextureFormat
@@ -326,7 +298,6 @@ namespace UnityEngine
         }
 
         public float orthographicSize { get; set; } = 5;
-        public bool orthographic { get; set; } = true;
         public RenderTexture targetTexture { get; set; }
 
         public void Render()

@@ -99,7 +99,6 @@ namespace UnityEngine
         internal static void Register(GameObject go) => sObjects.Add(go);
         internal static void Register(Behaviour b) => sBehaviours.Add(b);
         internal static List<GameObject> AllGameObjects() => sObjects.Where(g => !g.mDestroyed).ToList();
-        internal static List<Behaviour> AllBehaviours() => Live();
 
         // Unity 消息: 按名字在运行时类型及其基类上查找, public 或 private 均可
         internal static MethodInfo FindMessage(Type type, string name)
@@ -203,7 +202,6 @@ namespace UnityEngine
             c.wait = current;
             c.frame = Time.frameCount;
             c.since = Time.time;
-            c.sinceReal = Time.realtimeSinceStartup;
             if (current is IEnumerator nested)
             {
                 c.wait = StartCoroutine(c.owner, nested);
@@ -224,8 +222,6 @@ namespace UnityEngine
                     return endOfFrame && (c.frame < Time.frameCount || sInFrame);
                 case WaitForSeconds w:
                     return !endOfFrame && Time.time - c.since >= w.m_Seconds;
-                case WaitForSecondsRealtime w:
-                    return !endOfFrame && Time.realtimeSinceStartup - c.sinceReal >= w.waitTime;
                 case WaitUntil w:
                     return !endOfFrame && w.m_Predicate();
                 case AsyncOperation op:
@@ -256,22 +252,6 @@ namespace UnityEngine
             }
         }
 
-        internal static void StopCoroutine(Coroutine c)
-        {
-            if (c != null)
-            {
-                Finish(c);
-            }
-        }
-
-        internal static void StopCoroutine(MonoBehaviour owner, IEnumerator routine)
-        {
-            foreach (var c in sCoroutines.Where(c => c.owner == owner && c.routine == routine).ToList())
-            {
-                Finish(c);
-            }
-        }
-
         internal static void StopCoroutines(Behaviour owner)
         {
             foreach (var c in sCoroutines.Where(c => ReferenceEquals(c.owner, owner)).ToList())
@@ -286,9 +266,6 @@ namespace UnityEngine
 
         internal static void CancelInvoke(MonoBehaviour owner, string method) =>
             sInvokes.RemoveAll(i => ReferenceEquals(i.owner, owner) && (method == null || i.method == method));
-
-        internal static bool IsInvoking(MonoBehaviour owner, string method) =>
-            sInvokes.Any(i => ReferenceEquals(i.owner, owner) && i.method == method);
 
         static void RunInvokes()
         {
@@ -458,7 +435,6 @@ namespace UnityEngine
         internal object wait;
         internal int frame;
         internal float since;
-        internal float sinceReal;
         internal bool done;
     }
 
@@ -469,16 +445,6 @@ namespace UnityEngine
         public WaitForSeconds(float seconds)
         {
             m_Seconds = seconds;
-        }
-    }
-
-    public sealed class WaitForSecondsRealtime : YieldInstruction
-    {
-        public float waitTime;
-
-        public WaitForSecondsRealtime(float time)
-        {
-            waitTime = time;
         }
     }
 

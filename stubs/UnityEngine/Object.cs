@@ -19,8 +19,6 @@ namespace UnityEngine
             set => mName = value;
         }
 
-        public int GetInstanceID() => RuntimeHelpers.GetHashCode(this);
-
         static bool IsNull(Object o) => ReferenceEquals(o, null) || o.mDestroyed;
 
         public static implicit operator bool(Object o) => !IsNull(o);
@@ -54,25 +52,9 @@ namespace UnityEngine
             return clone;
         }
 
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) =>
-            Instantiate(original, position, rotation, null);
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
-        {
-            var o = Instantiate(original, parent);
-            var t = (o as GameObject)?.transform ?? ((Component)o).transform;
-            t.position = position;
-            t.rotation = rotation;
-            return o;
-        }
-
         public static T Instantiate<T>(T original) where T : Object => (T)Instantiate((Object)original, null);
         public static T Instantiate<T>(T original, Transform parent) where T : Object =>
             (T)Instantiate((Object)original, parent);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object =>
-            (T)Instantiate((Object)original, position, rotation, null);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent)
-            where T : Object => (T)Instantiate((Object)original, position, rotation, parent);
 
         public static void Destroy(Object obj) => Destroy(obj, 0);
 
@@ -162,18 +144,9 @@ namespace UnityEngine
             Engine.Register(this);
         }
 
-        public GameObject(string name, params Type[] components) : this(name)
-        {
-            foreach (var t in components)
-            {
-                AddComponent(t);
-            }
-        }
-
         public Transform transform => mTransform;
         public GameObject gameObject => this;
         public string tag { get; set; } = "Untagged";
-        public int layer { get; set; }
         public bool activeSelf => mActiveSelf;
 
         public bool activeInHierarchy
@@ -412,8 +385,6 @@ namespace UnityEngine
             return null;
         }
 
-        public static GameObject FindWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
-
         public static GameObject[] FindGameObjectsWithTag(string tag) =>
             Engine.AllGameObjects().Where(g => g.activeInHierarchy && g.tag == tag).ToArray();
 
@@ -441,7 +412,6 @@ namespace UnityEngine
             var go = new GameObject(name, mTransform is RectTransform);
             go.mActiveSelf = false;
             go.tag = tag;
-            go.layer = layer;
             map[this] = go;
             map[mTransform] = go.mTransform;
             mTransform.CopyTo(go.mTransform);
@@ -569,15 +539,6 @@ namespace UnityEngine
     {
         public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
 
-        public Coroutine StartCoroutine(string methodName)
-        {
-            var m = Engine.FindMessage(GetType(), methodName);
-            return m == null ? null : StartCoroutine((IEnumerator)m.Invoke(this, null));
-        }
-
-        public void StopCoroutine(Coroutine routine) => Engine.StopCoroutine(routine);
-        public void StopCoroutine(IEnumerator routine) => Engine.StopCoroutine(this, routine);
-        public void StopAllCoroutines() => Engine.StopCoroutines(this);
 
         public void Invoke(string methodName, float time) => Engine.AddInvoke(this, methodName, time, -1);
 
@@ -586,9 +547,6 @@ namespace UnityEngine
 
         public void CancelInvoke() => Engine.CancelInvoke(this, null);
         public void CancelInvoke(string methodName) => Engine.CancelInvoke(this, methodName);
-        public bool IsInvoking(string methodName) => Engine.IsInvoking(this, methodName);
-
-        public static void print(object message) => Debug.Log(message);
     }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
@@ -620,19 +578,6 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)]
     public sealed class HideInInspector : Attribute
     {
-    }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class SerializeField : Attribute
-    {
-    }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class Header : Attribute
-    {
-        public Header(string header)
-        {
-        }
     }
 
     [AttributeUsage(AttributeTargets.Method)]

@@ -62,15 +62,6 @@ namespace UnityEngine
             }
         }
 
-        public void SetAsLastSibling()
-        {
-            if (mParent != null)
-            {
-                mParent.Children.Remove(this);
-                mParent.Children.Add(this);
-            }
-        }
-
         public int GetSiblingIndex() => mParent == null ? 0 : mParent.Children.IndexOf(this);
 
         // "a/b/c" 形式的路径查找, 包括未激活的子节点
@@ -129,9 +120,6 @@ namespace UnityEngine
         }
 
         public void Rotate(Vector3 eulers) => localRotation = localRotation * Quaternion.Euler(eulers);
-        public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
-
-        public void Translate(Vector3 translation) => position = position + translation;
 
         internal virtual void CopyTo(Transform other)
         {
@@ -144,9 +132,6 @@ namespace UnityEngine
     public class RectTransform : Transform
     {
         public Vector2 sizeDelta { get; set; } = new Vector2(100, 100);
-        public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
-        public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
-        public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
 
         // 锚点位置 (锚点在父节点中心时即本地位置)
         public Vector2 anchoredPosition
@@ -161,17 +146,12 @@ namespace UnityEngine
             set => localPosition = value;
         }
 
-        public Rect rect => new Rect(-sizeDelta.x * pivot.x, -sizeDelta.y * pivot.y, sizeDelta.x, sizeDelta.y);
-
         internal override void CopyTo(Transform other)
         {
             base.CopyTo(other);
             if (other is RectTransform r)
             {
                 r.sizeDelta = sizeDelta;
-                r.anchorMin = anchorMin;
-                r.anchorMax = anchorMax;
-                r.pivot = pivot;
             }
         }
     }

@@ -11,8 +11,6 @@ namespace UnityEngine.Events
         readonly List<UnityAction> mListeners = new List<UnityAction>();
 
         public void AddListener(UnityAction call) => mListeners.Add(call);
-        public void RemoveListener(UnityAction call) => mListeners.Remove(call);
-        public void RemoveAllListeners() => mListeners.Clear();
 
         public void Invoke()
         {
@@ -68,14 +66,12 @@ namespace UnityEngine.UI
     public class Graphic : Behaviour
     {
         public Color color { get; set; } = Color.white;
-        public bool raycastTarget { get; set; } = true;
         public RectTransform rectTransform => transform as RectTransform;
     }
 
     public class Text : Graphic
     {
         public string text { get; set; } = "";
-        public int fontSize { get; set; } = 14;
     }
 
     public class Image : Graphic
@@ -111,27 +107,15 @@ namespace UnityEngine.UI
     public class ScrollRect : Behaviour
     {
         public RectTransform content { get; set; }
-        public RectTransform viewport { get; set; }
         public bool horizontal { get; set; } = true;
-        public bool vertical { get; set; } = true;
         public Vector2 velocity { get; set; }
         public float horizontalNormalizedPosition { get; set; }
         public float verticalNormalizedPosition { get; set; }
-        public Vector2 normalizedPosition
-        {
-            get => new Vector2(horizontalNormalizedPosition, verticalNormalizedPosition);
-            set
-            {
-                horizontalNormalizedPosition = value.x;
-                verticalNormalizedPosition = value.y;
-            }
-        }
     }
 
     [RequireComponent(typeof(RectTransform))]
     public class HorizontalLayoutGroup : Behaviour
     {
-        public float spacing { get; set; }
     }
 }
 
