@@ -440,25 +440,57 @@ namespace UnityEngine
             return go;
         }
 
+        // 游戏脚本只复制 public 字段 (Unity 序列化的那些), 引擎组件复制全部数据;
+        // 指向同一棵树内对象的引用改指副本, 数组和列表复制一份
         static void CopyFields(Component src, Component dst, Dictionary<object, object> map)
         {
-            for (var t = src.GetType(); t != null && t != typeof(Component); t = t.BaseType)
+            var own = src.GetType().Assembly != typeof(Component).Assembly;
+            for (var t = src.GetType(); t != typeof(Behaviour) && t != typeof(Component); t = t.BaseType)
             {
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic |
                                               BindingFlags.DeclaredOnly))
                 {
-                    if (f.Name == "mGameObject")
+                    if (!own || f.IsPublic)
                     {
-                        continue;
+                        f.SetValue(dst, CopyValue(f.GetValue(src), map));
                     }
-                    var v = f.GetValue(src);
-                    if (v != null && map.TryGetValue(v, out var mapped))
-                    {
-                        v = mapped;
-                    }
-                    f.SetValue(dst, v);
                 }
             }
+            if (src is Behaviour b)
+            {
+                ((Behaviour)dst).mEnabled = b.mEnabled;
+            }
+        }
+
+        static object CopyValue(object v, Dictionary<object, object> map)
+        {
+            if (v == null)
+            {
+                return null;
+            }
+            if (map.TryGetValue(v, out var mapped))
+            {
+                return mapped;
+            }
+            if (v is Array array)
+            {
+                var copy = (Array)array.Clone();
+                for (var i = 0; i < copy.Length; i++)
+                {
+                    copy.SetValue(CopyValue(copy.GetValue(i), map), i);
+                }
+                return copy;
+            }
+            if (v is IList list && v.GetType().IsGenericType)
+            {
+                var copy = (IList)Activator.CreateInstance(v.GetType());
+                foreach (var item in list)
+                {
+                    copy.Add(CopyValue(item, map));
+                }
+                return copy;
+            }
+            return v;
         }
     }
 
@@ -513,7 +545,7 @@ namespace UnityEngine
     {
         internal bool mAwoken;
         internal bool mStarted;
-        bool mEnabled = true;
+        internal bool mEnabled = true;
 
         public bool enabled
         {
