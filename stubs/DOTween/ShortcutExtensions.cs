@@ -85,22 +85,16 @@ namespace DG.Tweening
 
         public static Tweener DOFade(this SpriteRenderer target, float endValue, float duration)
         {
-            return Targeted(new TweenerCore<float>(() => target.color.a, a =>
-            {
-                Color c = target.color;
-                c.a = a;
-                target.color = c;
-            }, endValue, duration, Lerp), target);
+            var tween = DOTween.ToAlpha(() => target.color, c => target.color = c, endValue, duration);
+            tween.target = target;
+            return tween;
         }
 
         public static Tweener DOFade(this Image target, float endValue, float duration)
         {
-            return Targeted(new TweenerCore<float>(() => target.color.a, a =>
-            {
-                Color c = target.color;
-                c.a = a;
-                target.color = c;
-            }, endValue, duration, Lerp), target);
+            var tween = DOTween.ToAlpha(() => target.color, c => target.color = c, endValue, duration);
+            tween.target = target;
+            return tween;
         }
 
         public static Tweener DOFade(this AudioSource target, float endValue, float duration)
