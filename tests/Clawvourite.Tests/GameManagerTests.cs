@@ -232,8 +232,8 @@ public class GameManagerTests
         Assert.Equal(0, gm.GetCurrentCoin());
 
         FinishLevels(17);
-        Assert.Equal(100, LaunchRuleTests.Relaunch().GetCurrentCoin());
-        Assert.Equal(100, LaunchRuleTests.Relaunch().GetCurrentCoin());
+        Assert.Equal(100, TestGame.Relaunch().GetCurrentCoin());
+        Assert.Equal(100, TestGame.Relaunch().GetCurrentCoin());
     }
 
     // 广告和游戏时长

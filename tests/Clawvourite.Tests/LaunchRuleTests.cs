@@ -1,21 +1,8 @@
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 public class LaunchRuleTests
 {
-    // 像重新打开游戏: 退出再启动, 存档保留
-    internal static GameManager Relaunch()
-    {
-        Application.Quit();
-        Singleton<GameManager>.applicationIsQuitting = false;
-        Singleton<GameAchievement>.applicationIsQuitting = false;
-        Singleton<AudioManager>.applicationIsQuitting = false;
-        TargetTalk.GetTheTalk();
-        SceneManager.LoadScene("Main");
-        return TestGame.Launch();
-    }
-
     internal static void AssertTalkOneOf(string key)
     {
         Assert.Contains(TargetTalk.GetTheTalk(), StringTemplate.Tem(key).text.Split("|||"));
@@ -33,13 +20,13 @@ public class LaunchRuleTests
         TargetTalk.SetTalkType(TargetTalk.TalkType.ChangeClaw);
         AssertTalkOneOf("@Whale:help");
 
-        Relaunch();
+        TestGame.Relaunch();
         AssertTalkOneOf("@Whale:1day1");
-        Relaunch();
+        TestGame.Relaunch();
         AssertTalkOneOf("@Whale:1day2");
-        Relaunch();
+        TestGame.Relaunch();
         AssertTalkOneOf("@Whale:1day3");
-        Relaunch();
+        TestGame.Relaunch();
         Assert.Equal("You have opened the game 5 times today!", TargetTalk.GetTheTalk());
         Assert.Equal(1, PlayerPrefs.GetInt("TotalPlayDay"));
     }
@@ -80,10 +67,10 @@ public class LaunchRuleTests
             PlayerPrefs.SetInt("UnlockLevel" + i, 1);
         }
         PlayerPrefs.SetInt("CurrentLevel", 4);
-        Assert.Equal(4, Relaunch().GetCurrentLevel());
+        Assert.Equal(4, TestGame.Relaunch().GetCurrentLevel());
 
         PlayerPrefs.SetInt("UnlockLevel1", 3);
         PlayerPrefs.SetInt("UnlockLevel2", 3);
-        Assert.Equal(5, Relaunch().GetCurrentLevel());
+        Assert.Equal(5, TestGame.Relaunch().GetCurrentLevel());
     }
 }

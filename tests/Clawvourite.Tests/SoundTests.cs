@@ -89,9 +89,7 @@ public class SoundTests
 
         // 重开游戏: 新的背景音乐声源仍然静音
         SampleSound2D.StopAllEffect();
-        Application.Quit();
-        Singleton<GameManager>.applicationIsQuitting = false;
-        TestGame.Launch();
+        TestGame.Relaunch();
         Assert.Equal(1, PlayerPrefs.GetInt("IsBackgroundMute"));
         Assert.True(BackgroundSource().mute);
 

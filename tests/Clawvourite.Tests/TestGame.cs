@@ -10,15 +10,28 @@ public static class TestGame
 {
     public static void Reset()
     {
-        Application.Quit();
+        Quit();
         DOTween.KillAll(false);
         PlayerPrefs.DeleteAll();
         RemoteSettings.TestValues.Clear();
+        ConfigManager.onLanguageConvert = null;
+        ConfigManager.Reset();
+    }
+
+    // 像重新打开游戏: 退出再启动, 存档保留
+    public static GameManager Relaunch()
+    {
+        Quit();
+        return Launch();
+    }
+
+    // 退出这一局, 清掉退出留下的静态状态, 回到 Main 场景
+    static void Quit()
+    {
+        Application.Quit();
         Singleton<GameManager>.applicationIsQuitting = false;
         Singleton<GameAchievement>.applicationIsQuitting = false;
         Singleton<AudioManager>.applicationIsQuitting = false;
-        ConfigManager.onLanguageConvert = null;
-        ConfigManager.Reset();
         TargetTalk.GetTheTalk();
         SceneManager.LoadScene("Main");
     }
