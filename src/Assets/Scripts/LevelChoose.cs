@@ -201,16 +201,17 @@ public class LevelChoose : MonoBehaviour {
     }
 
     private void InitBg() {
+        int bg = Singleton<GameManager>.Instance.GetCurrentBG();
+        GameObject bgPrefab = Resources.Load<GameObject>("Perfabs/Bg/bg" + bg);
+        GameObject bgGo = Instantiate(bgPrefab);
+        bgGo.name = "levelchoosebg";
     }
 
     public void ChangeBg() {
         Object obj = GameObject.Find("levelchoosebg");
         obj.name = "bg222";
         Destroy(obj);
-        int bg = Singleton<GameManager>.Instance.GetCurrentBG();
-        GameObject bgPrefab = Resources.Load<GameObject>("Perfabs/Bg/bg" + bg);
-        GameObject bgGo = Instantiate(bgPrefab);
-        bgGo.name = "levelchoosebg";
+        InitBg();
     }
 
     void OnDestroy() {

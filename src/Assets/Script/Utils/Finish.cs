@@ -206,7 +206,7 @@ public class Finish : MonoBehaviour
             }
             else
             {
-                int unlockNextLevelNeedStar = Singleton<GameManager>.Instance.GetUnlockNeedStar(Singleton<GameManager>.Instance.ChooseLevelNo + 1);
+                int unlockNextLevelNeedStar = Singleton<GameManager>.Instance.GetUnlockNeedStar(Singleton<GameManager>.Instance.ChooseLevelNo + 1) - gotCoin / 5;
                 if (unlockNextLevelNeedStar > 0)
                 {
                     mNextBtn.SetActive(false);

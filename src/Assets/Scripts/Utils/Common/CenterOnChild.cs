@@ -1,14 +1,25 @@
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 /// <summary>
 /// ScrollRect居中到content的某个子节点
 /// </summary>
-public class CenterOnChild : MonoBehaviour
+public class CenterOnChild : MonoBehaviour, IEndDragHandler
 {
     public delegate void OnCenterHandler(GameObject centerChild);
 
     public event OnCenterHandler onCenter;
+
+    /// <summary>
+    /// 拖动结束后居中到最近的子节点
+    /// </summary>
+    public void OnEndDrag(PointerEventData eventData)
+    {
+        ScrollRect scrollRect = GetComponent<ScrollRect>();
+        float position = scrollRect.horizontal ? scrollRect.horizontalNormalizedPosition : 1f - scrollRect.verticalNormalizedPosition;
+        GoToItemNo(Mathf.RoundToInt(position * (scrollRect.content.childCount - 1)) + 1);
+    }
 
     /// <summary>
     /// 居中到第itemNo个子节点（从1开始，超出范围取两端）
