@@ -45,7 +45,8 @@ public sealed class Sound3D : MonoBehaviour
 
 			for (int i = 0; i < mWaitRemoveList.Count;++i )
 			{
-				GameObject.Destroy( sAudioEffectSources[mWaitRemoveList[i]] );
+				if (sAudioEffectSources[mWaitRemoveList[i]])
+					GameObject.Destroy( sAudioEffectSources[mWaitRemoveList[i]].gameObject );
 				sAudioEffectSources.Remove(mWaitRemoveList[i]);				
 			}
 
@@ -124,6 +125,7 @@ public sealed class Sound3D : MonoBehaviour
         if (sAudioEffectSources.ContainsKey(id))
         {
             sAudioEffectSources[id].Stop();
+            GameObject.Destroy(sAudioEffectSources[id].gameObject);
             sAudioEffectSources.Remove(id);
         }
     }
@@ -133,6 +135,7 @@ public sealed class Sound3D : MonoBehaviour
         foreach (var source in sAudioEffectSources)
         {
             source.Value.Stop();
+            GameObject.Destroy(source.Value.gameObject);
         }
         sAudioEffectSources.Clear();
     }

@@ -13,6 +13,7 @@ public class DailyBonus : MonoBehaviour
     public Text mTotalCoinNum;
 
     public GameObject coinGo;
+    private bool isGot = false;
 
     // Use this for initialization
     void Start()
@@ -136,6 +137,11 @@ public class DailyBonus : MonoBehaviour
 
     private void OnGetClick()
     {
+        if (isGot)
+        {
+            return;
+        }
+        isGot = true;
 
         this.gameObject.GetComponent<Animator>().Play("Daily@Out");
         dayNowGo.GetComponent<Animator>().Play("Day_now@Out");

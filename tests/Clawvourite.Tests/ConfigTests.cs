@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -43,6 +44,23 @@ public class ConfigTests
         ConfigManager.onLanguageConvert = null;
         ConfigManager.Reset();
         Assert.Equal("Whale Kingdom", StringTemplate.Tem("@chooselevel:name9").text);
+    }
+
+    [Fact]
+    public void DecimalsReadTheSameUnderACommaDecimalCulture()
+    {
+        TestGame.Reset();
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            Assert.Equal(0.5f, SoundTemplate.Tem("bgm1").volume);
+            Assert.Equal(0.125f, SpinGiftTemplate.Tem("1:2").ratio);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 
     [Fact]

@@ -32,8 +32,18 @@ public class SoundTests
         Assert.Equal(new Vector3(3, 4, 0), source.transform.position);
         Assert.Equal(1f, source.spatialBlend);
         Assert.True(source.isPlaying);
+        var sourceGo = source.gameObject;
         TestGame.Frames(2);
-        Assert.True(source == null);
+        Assert.True(source == null && sourceGo == null);
+
+        // 按 id 停止或全部停止: 声源物体一并移除
+        var stopped = Sound3D.PlayEffect(whale, "Audio/claw_catch", true, 0, 1);
+        var stoppedGo = Sound3D.QueryEffect(stopped).gameObject;
+        var all = Sound3D.QueryEffect(Sound3D.PlayEffect(whale, "Audio/claw_catch", true, 0, 1)).gameObject;
+        Sound3D.StopEffect(stopped);
+        Sound3D.StopAllEffect();
+        TestGame.Frames(1);
+        Assert.True(stoppedGo == null && all == null);
 
         // AudioManager: 异步加载 Audio/ 下的声音后播放
         AudioManager.Instance.ChangeBgm("bgm1");

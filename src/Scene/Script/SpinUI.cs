@@ -200,7 +200,7 @@ public class SpinUI : MonoBehaviour
 				SampleSound2D.PlayEffect("spin_stop");
 			});
 
-        Debug.Log($"prizeNo:{prizeNo},prizeCoin:{prizeCoinList[prizeNo]},rotate:{endRotate % 360f}");
+        Debug.Log($"prizeNo:{prizeNo},prizeCoin:{SpinGiftTemplate.Tem($"{spinType}:{prizeNo + 1}").coinNum},rotate:{endRotate % 360f}");
 
         rollingBtn.gameObject.SetActive(false);
 

@@ -39,8 +39,8 @@ public class SoundTemplate
 
 		    t.key = sl[0];
             t.ClipPath = sl[1];
-            float.TryParse(sl[2], out t.Delay);
-            float.TryParse(sl[3], out t.volume);
+            float.TryParse(sl[2], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out t.Delay);
+            float.TryParse(sl[3], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out t.volume);
             bool.TryParse(sl[4], out t.IsLoop);
 
 		    msData.Add(t.key, t);

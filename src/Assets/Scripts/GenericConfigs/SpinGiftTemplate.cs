@@ -40,7 +40,7 @@ public class SpinGiftTemplate
 
 		    t.key = sl[0];
             t.type = sl[1];
-            float.TryParse(sl[2], out t.ratio);
+            float.TryParse(sl[2], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out t.ratio);
             t.itemKey = sl[3];
             int.TryParse(sl[4], out t.hintNum);
             int.TryParse(sl[5], out t.coinNum);

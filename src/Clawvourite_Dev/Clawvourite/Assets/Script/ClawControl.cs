@@ -936,10 +936,10 @@ public class ClawControl : MonoBehaviour
         {
             DOTween.ToAlpha(delegate
             {
-                return item.sharedMaterial.color;
+                return item.material.color;
             }, delegate (Color x)
             {
-                item.sharedMaterial.color = x;
+                item.material.color = x;
             }, 0, 0.6f);
         }
     }
