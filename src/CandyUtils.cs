@@ -225,7 +225,7 @@ public static class CandyUtils
         before = RenderTexture.active;
         RenderTexture.active = temp;
 
-        t.ReadPixels(new Rect(ex_screenRect.sizeDelta.x / 2 - w/2 , ex_screenRect.sizeDelta.y/2 - h/2, (float)w, (float)h), 0, 0);
+        t.ReadPixels(new Rect(ex_screenRect.sizeDelta.x / 2 - w/2 , ex_screenRect.sizeDelta.y/2 - h/2, w, h), 0, 0);
 
 
         if(targetW != 0  && targetH != 0 )
@@ -247,7 +247,7 @@ public static class CandyUtils
         {
             for (int j = 0; j < result.width; ++j)
             {
-                Color newColor = source.GetPixelBilinear((float)j / (float)result.width, (float)i / (float)
+                Color newColor = source.GetPixelBilinear((float)j / result.width, (float)i /
                     result.height);
                 result.SetPixel(j, i, newColor);
             }
@@ -268,7 +268,7 @@ public static class CandyUtils
         before = RenderTexture.active;
         RenderTexture.active = temp;
 
-        t.ReadPixels(new Rect(0 , 0 , (float)w, (float)h), 0, 0);
+        t.ReadPixels(new Rect(0 , 0 , w, h), 0, 0);
         t.Apply(false);
         RenderTexture.active = before;
 

@@ -83,7 +83,7 @@ public class Claw : MonoBehaviour {
 
     void Awake ()
     {
-        var clawStation = base.gameObject.FindGameObject("clawstation");
+        var clawStation = gameObject.FindGameObject("clawstation");
         if ((Screen.height - Screen.safeArea.height) / 2f > 0f)
         {
             var offset = (Camera.main.ScreenToWorldPoint(new Vector3(0, Screen.height, 0))
@@ -99,9 +99,9 @@ public class Claw : MonoBehaviour {
 
         clawContrl.ShowUsingClawUI();
 
-        dragGo =  base.gameObject.FindGameObject("drag");
+        dragGo =  gameObject.FindGameObject("drag");
 
-        moveGo = base.gameObject.FindGameObject("moveGo");
+        moveGo = gameObject.FindGameObject("moveGo");
         moveGo.GetComponent<AnimationEventCallback>().onAnimationEventCallback += delegate
         {
             moveAnimator.enabled = false;
@@ -121,10 +121,10 @@ public class Claw : MonoBehaviour {
         moveAnimator = moveGo.GetComponent<Animator>();
 
 
-        mLineTarget = base.gameObject.FindGameObject("line").GetComponent<TargetJoint2D>();
-        mLeftClawGo = base.gameObject.FindGameObject("left");
-        mRightClawGo = base.gameObject.FindGameObject("right");
-        mBodyGo = base.gameObject.FindGameObject("body");
+        mLineTarget = gameObject.FindGameObject("line").GetComponent<TargetJoint2D>();
+        mLeftClawGo = gameObject.FindGameObject("left");
+        mRightClawGo = gameObject.FindGameObject("right");
+        mBodyGo = gameObject.FindGameObject("body");
         mLeftClawSpring = mLeftClawGo.GetComponent<SpringJoint2D>();
         mRightClawSpring = mRightClawGo.GetComponent<SpringJoint2D>();
 
@@ -192,7 +192,7 @@ public class Claw : MonoBehaviour {
             clawContrl.HideTutorial();
 
             clawStatus = ClawStatus.FreeMove;
-            base.gameObject.FindGameObject("clawstation").GetComponent<Animator>().Play("out");
+            gameObject.FindGameObject("clawstation").GetComponent<Animator>().Play("out");
 
             SampleSound2D.PlayEffect("claw_touch");
 
@@ -356,7 +356,7 @@ public class Claw : MonoBehaviour {
                 clawContrl.CheckRetry();
                 clawContrl.ShowTipsHint();
 
-                base.gameObject.FindGameObject("clawstation").GetComponent<Animator>().Play("in");
+                gameObject.FindGameObject("clawstation").GetComponent<Animator>().Play("in");
             }
             SampleSound2D.StopEffect("claw_down");
 
@@ -427,8 +427,8 @@ public class Claw : MonoBehaviour {
     /// </summary>
     private void ResetClaw()
     {
-        var tempMoveGo = base.gameObject.FindGameObject("tempMoveGo");
-        moveGo = (GameObject)Instantiate(tempMoveGo, base.gameObject.transform);
+        var tempMoveGo = gameObject.FindGameObject("tempMoveGo");
+        moveGo = Instantiate(tempMoveGo, gameObject.transform);
         moveGo.name = "moveGo";
         moveAnimator = moveGo.GetComponent<Animator>();
         moveGo.SetActive(true);

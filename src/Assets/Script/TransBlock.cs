@@ -9,7 +9,7 @@ public class TransBlock : MonoBehaviour {
     // Use this for initialization
     void Awake () {
         m_TransList = new List<Trans>();
-        Trans[] transNodes = base.gameObject.transform.GetComponentsInChildren<Trans>();
+        Trans[] transNodes = gameObject.transform.GetComponentsInChildren<Trans>();
         if (transNodes.Length != 2)
         {
             Debug.LogError("TransBlock 需要两个Trans节点.");
@@ -41,7 +41,7 @@ public class TransBlock : MonoBehaviour {
             particle.Play();
         }
 
-        body.position = (Vector2)target.transform.position;
+        body.position = target.transform.position;
         item.transform.position = target.transform.position;
 
         float angle = target.transform.eulerAngles.z;

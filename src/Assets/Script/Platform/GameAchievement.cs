@@ -49,7 +49,7 @@ public class GameAchievement : Singleton<GameAchievement>
         int bigLevelNo = GameManager.Instance.GetBigLevelByLevelNo(smallLevelNo);
         int curStar = GameManager.Instance.GetBigLevelStar(bigLevelNo);
 
-        var temp = LevelTemplate.Tem(new object[]{ bigLevelNo.ToString() });
+        var temp = LevelTemplate.Tem(bigLevelNo.ToString());
 
         if (temp.levelCount*3 == curStar)
         {

@@ -374,7 +374,7 @@ public class Finish : MonoBehaviour
 
         for (int i = 0; i < gotCoin; i++)
         {
-            GameObject newCoin = (GameObject)GameObject.Instantiate(Resources.Load<GameObject>("Perfabs/coin"));
+            GameObject newCoin = GameObject.Instantiate(Resources.Load<GameObject>("Perfabs/coin"));
             newCoin.transform.SetParent(fromTrans.transform.parent);
             //Animation
             newCoin.transform.position = fromTrans.transform.position + new Vector3(UnityEngine.Random.Range(-200f, 200f) / 768.0f, UnityEngine.Random.Range(-200f, 200f) / 768.0f, 0);
@@ -726,7 +726,7 @@ public class Finish : MonoBehaviour
 
         for (int i = 0; i < coinCount; i++)
         {
-            GameObject newCoin = (GameObject)GameObject.Instantiate(Resources.Load<GameObject>("Perfabs/coin"));
+            GameObject newCoin = GameObject.Instantiate(Resources.Load<GameObject>("Perfabs/coin"));
             newCoin.transform.SetParent(fromTrans.transform.parent);
             //Animation
             newCoin.transform.position = fromTrans.transform.position + new Vector3(UnityEngine.Random.Range(-200f, 200f) / 768.0f, UnityEngine.Random.Range(-200f, 200f) / 768.0f, 0);

@@ -720,7 +720,7 @@ public class GameManager : Singleton<GameManager>
     {
         if (pause)
         {
-            int time = (int)Mathf.RoundToInt(Time.realtimeSinceStartup - playtimeBeforeEnterbackground);
+            int time = Mathf.RoundToInt(Time.realtimeSinceStartup - playtimeBeforeEnterbackground);
             PlayerPrefs.SetInt("DayPlayTime",
                 PlayerPrefs.GetInt("DayPlayTime", 0) + time);
             PlayerPrefs.SetInt("DayPlayCount",
