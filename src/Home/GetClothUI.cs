@@ -94,7 +94,7 @@ public class GetClothUI : MonoBehaviour
         if (itemGo != null) itemGo.GetComponent<Animator>().SetBool("selected", true);
 
         Text getText = CandyUtils.FindGameObject(this.gameObject, "@Get:getText").GetComponent<Text>();
-        if (ItemTemplate.Tem(unlockItemKey).LockType == 5)
+        if (ItemTemplate.Tem(unlockItemKey).LockType == (int)GameManager.LockType.LaunchGift)
         {
             getText.text = StringTemplate.Tem("@Get:Daily").text;
         }

@@ -34,7 +34,7 @@ public class LevelChoose : MonoBehaviour {
         InitBg();
 
         GameApplication.Instance.ShowBanner(false);
-        levelCount = 100;
+        levelCount = GameManager.SMALL_LEVEL_COUNT;
         levelChooseAnimator = GameObject.Find("Canvas").GetComponent<Animator>();
         smallLevelChooseScroll = CandyUtils.FindGameObject("Canvas", "smallLevelChoose").GetComponent<LevelChooseScroll>();
         smallLevelChooseGo = CandyUtils.FindGameObject(smallLevelChooseScroll.gameObject, "PageList");
@@ -110,7 +110,7 @@ public class LevelChoose : MonoBehaviour {
         }
 #endregion
 #region 大关卡界面
-        for (int i = 0; i < 9; i++) {
+        for (int i = 0; i < GameManager.BIG_LEVEL_CONUT; i++) {
             int tempBigLevelNo = i + 1;
             GameObject heroGo;
             LevelTemplate tem = LevelTemplate.Tem(tempBigLevelNo);
@@ -145,7 +145,7 @@ public class LevelChoose : MonoBehaviour {
             CandyUtils.FindGameObject(heroGo, "LevelName").GetComponent<Text>().text = StringTemplate.Tem(string.Format("@chooselevel:name{0}", tempBigLevelNo)).text;
             CandyUtils.FindGameObject(heroGo, "photo").GetComponent<Image>().sprite = LoadLevelImage(tem.startLevel);
             heroGo.name = "bigLevel" + tempBigLevelNo;
-            if (tempBigLevelNo == 9) {
+            if (tempBigLevelNo == GameManager.BIG_LEVEL_CONUT) {
                 heroGo = CandyUtils.InstantiatePrefab("Perfabs/ChooseLevel/MoreBigLevel", bigLevelChooseGo);
                 CandyUtils.AutoSetLabel(heroGo);
             }
@@ -275,7 +275,7 @@ public class LevelChoose : MonoBehaviour {
         int endLevel = tem.endLevel;
         int unlockedLevelNum = 0;
         int totalStar = 0;
-        for (int i = 1; i <= 100; i++) {
+        for (int i = 1; i <= levelCount; i++) {
             GameObject go = CandyUtils.FindGameObject(smallLevelChooseGo, "smallLevel" + i);
             if (i >= startLevel && i <= endLevel) {
                 go.SetActive(true);

@@ -44,7 +44,7 @@ public class Tips : MonoBehaviour
         closeGo.AddComponent<ButtonSoundEffect>().sound = "general_click";
         close_singleGo.AddComponent<ButtonSoundEffect>().sound = "general_click";
 
-        if (GameManager.Instance.ChooseLevelNo >= 100)
+        if (GameManager.Instance.ChooseLevelNo >= GameManager.SMALL_LEVEL_COUNT)
         {
             // 第100关起只显示单个关闭按钮
             skipGo.SetActive(false);

@@ -199,7 +199,7 @@ public class Finish : MonoBehaviour
 
 
 
-            if (Singleton<GameManager>.Instance.ChooseLevelNo >= 100)
+            if (Singleton<GameManager>.Instance.ChooseLevelNo >= GameManager.SMALL_LEVEL_COUNT)
             {
                 mNextBtn.SetActive(false);
                 mComingSoonGo.SetActive(true);
