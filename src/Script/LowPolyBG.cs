@@ -13,7 +13,7 @@ public class LowPolyBG : MonoBehaviour
 
     float[] weights;
 
-    private Vector3[] lastertices;
+    private Vector3[] lastVertices;
 
     private Vector2[] uv;
     private Vector3[] vertices;
@@ -29,7 +29,7 @@ public class LowPolyBG : MonoBehaviour
     {
         GetComponent<MeshFilter>().mesh = mesh = Generate();
         GetComponent<MeshRenderer>().receiveShadows = false;
-        lastertices = originvertices;
+        lastVertices = originvertices;
         RandomWeight();
 
         if (DontDestroyOnLoad)
@@ -61,9 +61,9 @@ public class LowPolyBG : MonoBehaviour
                     var desty = originvertices[index].y + Mathf.Sin(timer) / 3 * weights[index];
                     var destz = originvertices[index].z + 1 * weights[index];
                     
-                    var x = Mathf.Lerp(lastertices[index].x, destx, timer / endTimer);
-                    var y = Mathf.Lerp(lastertices[index].y, desty, timer / endTimer);
-                    var z = Mathf.Lerp(lastertices[index].z, destz, timer / endTimer);
+                    var x = Mathf.Lerp(lastVertices[index].x, destx, timer / endTimer);
+                    var y = Mathf.Lerp(lastVertices[index].y, desty, timer / endTimer);
+                    var z = Mathf.Lerp(lastVertices[index].z, destz, timer / endTimer);
                     newvertices[index] = new Vector3(x, y, z);
                 }
 
@@ -73,7 +73,7 @@ public class LowPolyBG : MonoBehaviour
 
         if (timer >= endTimer)
         {
-            lastertices = newvertices;
+            lastVertices = newvertices;
             RandomWeight();
             timer = 0;
         }

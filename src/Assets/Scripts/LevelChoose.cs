@@ -101,8 +101,8 @@ public class LevelChoose : MonoBehaviour {
             Text levelTxt = CandyUtils.FindGameObject(levelGo, "LevelNum").GetComponent<Text>();
             levelTxt.text = levelNo.ToString();
 
-            Image iamgeTxt = CandyUtils.FindGameObject(levelGo, "photo").GetComponent<Image>();
-            iamgeTxt.sprite = LoadLevelImage(levelNo);
+            Image photoImage = CandyUtils.FindGameObject(levelGo, "photo").GetComponent<Image>();
+            photoImage.sprite = LoadLevelImage(levelNo);
 
             levelGo.name = "smallLevel" + levelNo;
 
@@ -189,9 +189,8 @@ public class LevelChoose : MonoBehaviour {
 
     void Start() {
         smallLevelChooseScroll.SetToChooseLevelPos(Singleton<GameManager>.Instance.GetLastPlayLevel());
-        int a = Singleton<GameManager>.Instance.GetLastPlayBigLevel();
-        float b = (1 - ((1.0f * a) - 0.6f) / 9f);
-        bigLevelChooseScrollRect.verticalNormalizedPosition = b;
+        int lastPlayBigLevel = Singleton<GameManager>.Instance.GetLastPlayBigLevel();
+        bigLevelChooseScrollRect.verticalNormalizedPosition = (1 - ((1.0f * lastPlayBigLevel) - 0.6f) / 9f);
 
         if (Singleton<GameManager>.Instance.isBackToBigLevelChoose) {
             OnBackBigClick();

@@ -174,17 +174,17 @@ public class RopeBlock : MonoBehaviour
 
             if (i > 0)
             {
-                var collogger = CandyUtils.FindComponent<Transform>(ins.gameObject, "box").gameObject.AddComponent<BoxCollider2D>();
-                collogger.isTrigger = isTriggerRope;
-                collogger.size = new Vector2(lineWidth, segmentLength);
-                collogger.offset = new Vector2(0, segmentLength * 0.5f);
-                collogger.tag = "rope";
+                var boxCollider = CandyUtils.FindComponent<Transform>(ins.gameObject, "box").gameObject.AddComponent<BoxCollider2D>();
+                boxCollider.isTrigger = isTriggerRope;
+                boxCollider.size = new Vector2(lineWidth, segmentLength);
+                boxCollider.offset = new Vector2(0, segmentLength * 0.5f);
+                boxCollider.tag = "rope";
             }
             else
             {
-                var collogger = ins.gameObject.AddComponent<BoxCollider2D>();
-                collogger.isTrigger = isTriggerRope;
-                collogger.size = new Vector2(0.01f, 0.01f);
+                var boxCollider = ins.gameObject.AddComponent<BoxCollider2D>();
+                boxCollider.isTrigger = isTriggerRope;
+                boxCollider.size = new Vector2(0.01f, 0.01f);
             }
 
             DistanceJoint2D hj = ins.GetComponent<DistanceJoint2D>();
@@ -198,9 +198,9 @@ public class RopeBlock : MonoBehaviour
             }
             else if (i == index)
             {
-                var collogger = ins.gameObject.AddComponent<BoxCollider2D>();
-                collogger.isTrigger = isTriggerRope;
-                collogger.size = new Vector2(lineWidth, lineWidth);
+                var boxCollider = ins.gameObject.AddComponent<BoxCollider2D>();
+                boxCollider.isTrigger = isTriggerRope;
+                boxCollider.size = new Vector2(lineWidth, lineWidth);
 
                 hj.connectedBody = mLis_AllTrans[mLis_AllTrans.Count - 1].GetComponent<Rigidbody2D>();
                 endhj = ins.gameObject.AddComponent<DistanceJoint2D>();

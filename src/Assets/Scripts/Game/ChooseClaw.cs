@@ -87,9 +87,9 @@ public class ChooseClaw : MonoBehaviour
 
     public void RefreshStatus()
     {
-        foreach (var VARIABLE in clawItemList)
+        foreach (var clawItem in clawItemList)
         {
-            VARIABLE.DoRefresh();
+            clawItem.DoRefresh();
         }
     }
 }

@@ -797,8 +797,8 @@ public class GameManager : Singleton<GameManager>
             return;
         }
 
-        var pausecount = Time.realtimeSinceStartup - FinishInterstitialAdIntervalTime;
-        if (pausecount >= interstitial1_intervaltime || playCountBeforeFinishAd > interstitial1_levelCount)
+        var passTime = Time.realtimeSinceStartup - FinishInterstitialAdIntervalTime;
+        if (passTime >= interstitial1_intervaltime || playCountBeforeFinishAd > interstitial1_levelCount)
         {
             FinishInterstitialAdIntervalTime = Time.realtimeSinceStartup;
             playCountBeforeFinishAd = 0;
@@ -812,7 +812,7 @@ public class GameManager : Singleton<GameManager>
                 {"action","start"}
             });
 
-            Debug.Log("ShowFinishInterstitialAd" + " passTime:" + pausecount + " playCountBeforeFinishAd:" +
+            Debug.Log("ShowFinishInterstitialAd" + " passTime:" + passTime + " playCountBeforeFinishAd:" +
                       playCountBeforeFinishAd +
                       " interstitial1_levelCount:" + interstitial1_levelCount + " interstitial1_intervaltime:" +
                       interstitial1_intervaltime);

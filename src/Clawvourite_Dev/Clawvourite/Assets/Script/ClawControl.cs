@@ -233,10 +233,10 @@ public class ClawControl : MonoBehaviour
 
         if (fullCoin == 5)
         {
-            GameObject five = CandyUtils.FindGameObject(CandyUtils.FindGameObject(clawCountGo, "claw_4"), "num");
-            Text fivenum = five.GetComponent<Text>();
-            fivenum.text = 2 + "";
-            five.SetActive(true);
+            GameObject clawNumGo = CandyUtils.FindGameObject(CandyUtils.FindGameObject(clawCountGo, "claw_4"), "num");
+            Text clawNumText = clawNumGo.GetComponent<Text>();
+            clawNumText.text = 2 + "";
+            clawNumGo.SetActive(true);
         }
 
         RectTransform uiLayerRect = mUILayer.GetComponent<RectTransform>();
@@ -500,9 +500,9 @@ public class ClawControl : MonoBehaviour
         {
             if (fullCoin == 5 && leftCoin == 4)
             {
-                GameObject six = CandyUtils.FindGameObject(CandyUtils.FindGameObject("TopUICanvas", "claw_4"), "num");
-                Text sixnum = six.GetComponent<Text>();
-                sixnum.text = 1 + "";
+                GameObject clawNumGo = CandyUtils.FindGameObject(CandyUtils.FindGameObject("TopUICanvas", "claw_4"), "num");
+                Text clawNumText = clawNumGo.GetComponent<Text>();
+                clawNumText.text = 1 + "";
             }
             GameObject clawGo = CandyUtils.FindGameObject("TopUICanvas", "claw_" + (leftCoin + 1));
             if (clawGo.activeInHierarchy)
