@@ -229,7 +229,11 @@ public static class CandyUtils
 
 
         if(targetW != 0  && targetH != 0 )
+        {
+            Texture2D unscaled = t;
             t = ScaleTexture(t , targetW , targetH);
+            UnityEngine.Object.Destroy(unscaled);
+        }
 
         t.Apply();
         RenderTexture.active = before;
@@ -351,11 +355,11 @@ public static class CandyUtils
     {
         get
         {
-            return SampleSound2D.IsBackgroundMute;
+            return !SampleSound2D.IsBackgroundMute;
         }
         set
         {
-            SampleSound2D.IsBackgroundMute = !SampleSound2D.IsBackgroundMute;
+            SampleSound2D.IsBackgroundMute = !value;
         }
     }
 
@@ -363,11 +367,11 @@ public static class CandyUtils
     {
         get
         {
-            return SampleSound2D.IsSoundEffectMute;
+            return !SampleSound2D.IsSoundEffectMute;
         }
         set
         {
-            SampleSound2D.IsSoundEffectMute = !SampleSound2D.IsSoundEffectMute;
+            SampleSound2D.IsSoundEffectMute = !value;
         }
     }
 

@@ -177,15 +177,15 @@ public class LowPolyBG : MonoBehaviour
                 vertices[ti + 5] = transvertices[vi + xSize + 2];
 
 
-                Vector3 v1 = mesh.vertices[ti + 1] - mesh.vertices[ti];
-                Vector3 v2 = mesh.vertices[ti + 2] - mesh.vertices[ti];
+                Vector3 v1 = vertices[ti + 1] - vertices[ti];
+                Vector3 v2 = vertices[ti + 2] - vertices[ti];
                 Vector3 normal = Vector3.Cross(v1, v2).normalized;
                 normals[ti] = normal;
                 normals[ti + 1] = normal;
                 normals[ti + 2] = normal;
 
-                Vector3 v3 = mesh.vertices[ti + 4] - mesh.vertices[ti + 3];
-                Vector3 v4 = mesh.vertices[ti + 5] - mesh.vertices[ti + 3];
+                Vector3 v3 = vertices[ti + 4] - vertices[ti + 3];
+                Vector3 v4 = vertices[ti + 5] - vertices[ti + 3];
                 Vector3 normal2 = Vector3.Cross(v3, v4).normalized;
                 normals[ti + 3] = normal2;
                 normals[ti + 4] = normal2;

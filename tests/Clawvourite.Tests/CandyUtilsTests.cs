@@ -43,11 +43,10 @@ public class CandyUtilsTests
         CandyUtils.IsOpenVibrateEffect = true;
         Assert.True(CandyUtils.IsOpenVibrateEffect);
         Assert.Equal(1, PlayerPrefs.GetInt("is_vibrate_on"));
-        var mute = SampleSound2D.IsSoundEffectMute;
-        CandyUtils.IsOpenSoundEffect = true;
-        Assert.Equal(!mute, SampleSound2D.IsSoundEffectMute);
-        CandyUtils.IsOpenSoundEffect = true;
-        Assert.Equal(mute, SampleSound2D.IsSoundEffectMute);
+        CandyUtils.IsOpenSoundEffect = false;
+        CandyUtils.IsOpenSoundEffect = false;
+        Assert.True(SampleSound2D.IsSoundEffectMute);
+        Assert.False(CandyUtils.IsOpenSoundEffect);
     }
 
     [Fact]

@@ -12,9 +12,10 @@ public class CollisonDetect : MonoBehaviour {
     }
     ContactPoint2D[] pointList = new ContactPoint2D[10];
 	void OnCollisionEnter2D(Collision2D collision) {
-        collision.GetContacts(pointList);
-        foreach (var item in pointList)
+        int count = collision.GetContacts(pointList);
+        for (int i = 0; i < count; i++)
         {
+            var item = pointList[i];
             if (item.collider != null) {
                 if (item.normalImpulse > 0.7f || Mathf.Abs(item.tangentImpulse) > 0.7f) {
                     if (clawScript.clawStatus == Claw.ClawStatus.ClawDown) {
@@ -38,9 +39,10 @@ public class CollisonDetect : MonoBehaviour {
     }
 
     void OnCollisionStay2D(Collision2D collision) {
-        collision.GetContacts(pointList);
-        foreach (var item in pointList)
+        int count = collision.GetContacts(pointList);
+        for (int i = 0; i < count; i++)
         {
+            var item = pointList[i];
             if (item.collider != null) {
                 if (item.normalImpulse > 0.7f || Mathf.Abs(item.tangentImpulse) > 0.7f) {
                     if (clawScript.clawStatus == Claw.ClawStatus.ClawDown) {

@@ -9,7 +9,7 @@ public class Item : MonoBehaviour
     public ItemType itemType = ItemType.Target;
     private Animator mAnimator;
 
-    HashSet<string> mCollisionGoName;
+    HashSet<GameObject> mCollisionGoName;
 
     HashSet<GameObject> mAllCollisionGo;
 
@@ -34,7 +34,7 @@ public class Item : MonoBehaviour
             itemGo.transform.localScale = Vector3.one;
             itemGo.name = "target";
             mAnimator = itemGo.GetComponent<Animator>();
-            mCollisionGoName = new HashSet<string>();
+            mCollisionGoName = new HashSet<GameObject>();
             mAllCollisionGo = new HashSet<GameObject>();
             catchParticle = CandyUtils.FindGameObject(gameObject, "catchparticle");
 
@@ -104,7 +104,7 @@ public class Item : MonoBehaviour
                 {
                     mAnimator.SetBool("catch", true);
                 }
-                mCollisionGoName.Add(partName);
+                mCollisionGoName.Add(collision.gameObject);
                 
                 return;
             }
@@ -123,7 +123,7 @@ public class Item : MonoBehaviour
             string partName = collision.gameObject.name;
             if (partName == "left" || partName == "right" || partName == "body" || collision.gameObject.GetComponent<SpringBlock>() != null)
             {
-                mCollisionGoName.Remove(partName);
+                mCollisionGoName.Remove(collision.gameObject);
                 if (mCollisionGoName.Count == 0 && mAllCollisionGo.Count > 0)
                 {
                     mAnimator.SetBool("catch", false);

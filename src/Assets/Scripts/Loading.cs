@@ -46,6 +46,8 @@ public class Loading : MonoBehaviour {
             SceneManager.LoadScene("Main");
         } else if (scene == Scene.Home) {
             SceneManager.LoadScene("Home");
+        } else if (scene == Scene.NewMap) {
+            SceneManager.LoadScene("newmap");
         }
         Destroy(gameObject);
     }

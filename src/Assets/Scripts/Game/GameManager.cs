@@ -75,6 +75,7 @@ public class GameManager : Singleton<GameManager>
     float gamePauseTime = 0;
     int gamePauseCount = 0;
     int backToChooseCount = 0;
+    bool isInBackground = false;
 
     private void Awake()
     {
@@ -227,6 +228,7 @@ public class GameManager : Singleton<GameManager>
         var DayPlayCount = PlayerPrefs.GetInt("DayPlayCount", 0);
 
         var starnum = GetTotalStar();
+        isLevelTypeA = RemoteSettings.GetBool("isLevelTypeA", false);
 
         var dic = new Dictionary<string, object>();
 
@@ -718,6 +720,7 @@ public class GameManager : Singleton<GameManager>
 
     private void OnApplicationPause(bool pause)
     {
+        isInBackground = pause;
         if (pause)
         {
             int time = Mathf.RoundToInt(Time.realtimeSinceStartup - playtimeBeforeEnterbackground);
@@ -752,6 +755,8 @@ public class GameManager : Singleton<GameManager>
     //当应用关闭时调用  
     void OnApplicationQuit()
     {
+        if (isInBackground)
+            return;
         int time = Mathf.RoundToInt(Time.realtimeSinceStartup - playtimeBeforeEnterbackground);
         PlayerPrefs.SetInt("DayPlayTime", PlayerPrefs.GetInt("DayPlayTime", 0) + time);
         PlayerPrefs.SetInt("DayPlayCount",

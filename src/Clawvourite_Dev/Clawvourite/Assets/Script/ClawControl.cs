@@ -588,7 +588,7 @@ public class ClawControl : MonoBehaviour
                 {"star", leftStar },
                 {"claw", useCoinCount  },
                 {"time", Mathf.RoundToInt(finishLevelTime) },
-                {"hint", mTipsWatchAdGo.activeSelf ? 0 : 1 },
+                {"hint", mTipsWatchAdGo.activeSelf || mTipsFreeCountGo.activeSelf ? 0 : 1 },
                 {"retry", Singleton<GameManager>.Instance.retryCount }
             });
 
@@ -607,7 +607,7 @@ public class ClawControl : MonoBehaviour
                     {"star", leftStar },
                     {"claw", useCoinCount  },
                     {"time", Mathf.RoundToInt(finishLevelTime) },
-                    {"hint", mTipsWatchAdGo.activeSelf ? 0 : 1 },
+                    {"hint", mTipsWatchAdGo.activeSelf || mTipsFreeCountGo.activeSelf ? 0 : 1 },
                     {"retry", Singleton<GameManager>.Instance.retryCount }
                 });
             }
@@ -620,7 +620,7 @@ public class ClawControl : MonoBehaviour
                     {"star", leftStar },
                     {"claw", useCoinCount  },
                     {"time", Mathf.RoundToInt(finishLevelTime) },
-                    {"hint", mTipsWatchAdGo.activeSelf ? 0 : 1 },
+                    {"hint", mTipsWatchAdGo.activeSelf || mTipsFreeCountGo.activeSelf ? 0 : 1 },
                     {"retry", Singleton<GameManager>.Instance.retryCount }
                 });
             }
